@@ -1,0 +1,13 @@
+namespace BattleScry.Plugin.Rts.PlayerRules;
+
+/// <summary>
+/// How a player rule's name pattern is compared against a player name.
+/// </summary>
+public enum PlayerRuleMatchKind
+{
+    ExactMatch,
+    Contains,
+    StartsWith,
+    EndsWith,
+    RegularExpression
+}
