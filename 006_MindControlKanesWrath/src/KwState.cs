@@ -7,6 +7,10 @@ namespace MindControl.KanesWrath;
 
 public struct KwState : IRtsState<KwPlayerState>
 {
+    public KwState()
+    {
+    }
+
     public KwPlayerState[] PlayerStates { get; set; } = new KwPlayerState[8];
 
     public int ElapsedTimeInMs { get; set; } = 0;
