@@ -18,11 +18,11 @@ public abstract class RtsGameOverlay<
         TState, TPlayerState,
         TTransformedState, TTransformedPlayerState>
     where TObserver : RtsWatcher<TState, TPlayerState>, new()
-    where TState : unmanaged, IRtsState<TPlayerState>
-    where TPlayerState : unmanaged, IRtsPlayerState
-    where TTransformedState : unmanaged,
+    where TState : struct, IRtsState<TPlayerState>
+    where TPlayerState : struct, IRtsPlayerState
+    where TTransformedState : struct,
         IRtsBsState<TState, TPlayerState, TTransformedPlayerState>
-    where TTransformedPlayerState : unmanaged,
+    where TTransformedPlayerState : struct,
         IRtsBsPlayerState<TPlayerState>
 {
     private readonly TTrackingService _trackingService;
