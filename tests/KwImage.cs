@@ -30,4 +30,11 @@ public static class KwImage
 
     /// <summary>Slot <paramref name="slot"/> allied toward <paramref name="other"/>.</summary>
     public static string Allied(int slot, int other) => $"{Slot(slot, $"13C,8,{0xC + other * 4:X},8")} uint 2";
+
+    /// <summary>Alice and Carol allied against Bob, all three of colour 7.</summary>
+    public static string[] AliceAndCarolAgainstBob(bool bobTakesPart = true) =>
+    [
+        .. Player(0, "Alice", 7), .. Player(1, "Bob", 7), .. Player(2, "Carol", 7),
+        Allied(2, 0), .. bobTakesPart ? Array.Empty<string>() : [$"{Slot(1, "144")} int 0"]
+    ];
 }

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 
 using BattleScry.Common.Settings;
+using BattleScry.Plugin.Rts;
 using BattleScry.Plugin.Rts.Colors;
 using BattleScry.Plugin.Rts.PlayerRules;
 
@@ -9,7 +10,7 @@ namespace BattleScry.Plugin.KanesWrath.Settings
     /// <summary>
     /// Every member has a default, so a new instance is complete without any stored values.
     /// </summary>
-    public class KwSettings : IHotkeySettingsHolder
+    public class KwSettings : IHotkeySettingsHolder, IRtsSettings
     {
         /// <summary>
         /// Builds a fresh object on every call, so each KwSettings gets its own arrays. Editing one
