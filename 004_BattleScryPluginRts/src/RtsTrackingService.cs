@@ -112,7 +112,7 @@ public abstract class RtsTrackingService<TWatcher, TState, TPlayerState, TTransf
 		var teamReorderDictionary = (gameState.PlayerStates ?? new TPlayerState[Watcher.MaxPlayerCount])
 			.GroupBy(p => p.Team)
 			.OrderByDescending(t => t.Any(p => p.IsParticipant))
-			.ThenBy(t => t.Select(p => p.Name.GetHashCode()).Aggregate((p1, p2) => p1 ^ p2))
+			.ThenBy(t => t.Select(p => p.Name?.GetHashCode() ?? 0).Aggregate((p1, p2) => p1 ^ p2))
 			.Select((t, i) => new KeyValuePair<int, int>(t.Key, i))
 			.ToDictionary(kvp => kvp.Key, kvp => kvp.Value);
 
@@ -122,13 +122,15 @@ public abstract class RtsTrackingService<TWatcher, TState, TPlayerState, TTransf
 	private Dictionary<int, int> GetReorderedPlayerIndexDictionary(TState gameState, Dictionary<int, int> teamReorderDictionary)
 	{
 		// Players are ranked participants first, then by their team's rank, then by name, then by
-		// slot index. The result maps the original PlayerIndex to its display position.
+		// slot index. The result maps the original PlayerIndex to its display position; the default
+		// structs that stand in for a missing list all have index 0, which keeps its first position.
 		var playerReorderDictionary = (gameState.PlayerStates ?? new TPlayerState[Watcher.MaxPlayerCount])
 			.OrderByDescending(p => p.IsParticipant)
 			.ThenBy(p => teamReorderDictionary.GetValueOrDefault(p.Team))
 			.ThenBy(p => p.Name)
 			.ThenBy(p => p.PlayerIndex)
 			.Select((p, i) => new KeyValuePair<int, int>(p.PlayerIndex, i))
+			.DistinctBy(kvp => kvp.Key)
 			.ToDictionary(kvp => kvp.Key, kvp => kvp.Value);
 
 		return playerReorderDictionary;

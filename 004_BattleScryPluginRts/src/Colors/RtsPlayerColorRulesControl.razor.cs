@@ -11,6 +11,7 @@ public partial class RtsPlayerColorRulesControl : IDisposable
     [Parameter] public EventCallback<int> OnColorChanged { get; set; }
     
     private string _color;
+    private int _shownColorInteger;
     private readonly Timer _stabilizationTimer = new(1000)
     {
         AutoReset = false,
@@ -20,14 +21,16 @@ public partial class RtsPlayerColorRulesControl : IDisposable
     {
         _stabilizationTimer.Elapsed += OnColorStable;
         // Parameters are not set yet at construction, so this converts the default 0;
-        // OnInitialized converts the real value.
+        // OnParametersSet converts each new value, and leaves a colour being picked alone
+        // while the value is unchanged.
         _color = ColorConverter.ColorIntToString(ColorInteger);
     }
 
-    protected override void OnInitialized()
+    protected override void OnParametersSet()
     {
-        _color = ColorConverter.ColorIntToString(ColorInteger);
-        base.OnInitialized();
+        if (ColorInteger != _shownColorInteger)
+            _color = ColorConverter.ColorIntToString(_shownColorInteger = ColorInteger);
+        base.OnParametersSet();
     }
 
 
