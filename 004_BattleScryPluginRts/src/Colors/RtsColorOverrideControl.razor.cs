@@ -10,8 +10,7 @@ public partial class RtsColorOverrideControl
     private bool _isEnabledForFfa;
     
     /// <summary>
-    /// The checkbox state is toggled locally rather than read from the event, so it stays in step
-    /// only while nothing else changes the setting.
+    /// The checkbox state is toggled locally rather than read from the event.
     /// </summary>
     private async Task IsEnabledForTeamsChanged(ChangeEventArgs e)
     {
@@ -36,15 +35,15 @@ public partial class RtsColorOverrideControl
     [Parameter] public EventCallback OnSettingChanged { get; set; }
 
     /// <summary>
-    /// Setting is required; the flags are copied once here, so later changes to the setting object
-    /// are not reflected in the checkboxes.
+    /// Setting is required; the flags are copied from it each time the parent passes it in, so a
+    /// reloaded setting shows in the checkboxes.
     /// </summary>
-    protected override void OnInitialized()
+    protected override void OnParametersSet()
     {
         CheckParameters();
         _isEnabledForTeams = Setting!.IsEnabledForTeamGames;
         _isEnabledForFfa = Setting!.IsEnabledForFfa;
-        base.OnInitialized();
+        base.OnParametersSet();
     }
 
     private void CheckParameters()
