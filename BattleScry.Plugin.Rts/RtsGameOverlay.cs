@@ -10,14 +10,14 @@ namespace BattleScry.Plugin.Rts;
 /// </summary>
 public abstract class RtsGameOverlay<
     TTrackingService,
-    TObserver, TState, TPlayerState,
+    TWatcher, TState, TPlayerState,
     TTransformedState, TTransformedPlayerState>
     : GameOverlay
     where TTrackingService : RtsTrackingService<
-        TObserver,
+        TWatcher,
         TState, TPlayerState,
         TTransformedState, TTransformedPlayerState>
-    where TObserver : RtsWatcher<TState, TPlayerState>, new()
+    where TWatcher : RtsWatcher<TState, TPlayerState>, new()
     where TState : struct, IRtsState<TPlayerState>
     where TPlayerState : struct, IRtsPlayerState
     where TTransformedState : struct,
@@ -28,7 +28,7 @@ public abstract class RtsGameOverlay<
     private readonly TTrackingService _trackingService;
     private readonly ILogger<RtsGameOverlay<
         TTrackingService,
-        TObserver, TState, TPlayerState,
+        TWatcher, TState, TPlayerState,
         TTransformedState, TTransformedPlayerState>> _logger;
 
     // ReSharper disable once MemberCanBePrivate.Global
@@ -38,7 +38,7 @@ public abstract class RtsGameOverlay<
         TTrackingService trackingService,
         ILogger<RtsGameOverlay<
             TTrackingService,
-            TObserver, TState, TPlayerState,
+            TWatcher, TState, TPlayerState,
             TTransformedState, TTransformedPlayerState>> logger)
     {
         _trackingService = trackingService;

@@ -10,14 +10,14 @@ namespace BattleScry.Plugin.Rts;
 /// </summary>
 public abstract class RtsPlayerOverlay<
     TTrackingService,
-    TObserver, TState, TPlayerState,
+    TWatcher, TState, TPlayerState,
     TTransformedState, TTransformedPlayerState>
     : GameOverlay
     where TTrackingService : RtsTrackingService<
-        TObserver,
+        TWatcher,
         TState, TPlayerState,
         TTransformedState, TTransformedPlayerState>
-    where TObserver : RtsWatcher<TState, TPlayerState>, new()
+    where TWatcher : RtsWatcher<TState, TPlayerState>, new()
     where TState : struct, IRtsState<TPlayerState>
     where TPlayerState : struct, IRtsPlayerState
     where TTransformedState : struct,
@@ -28,7 +28,7 @@ public abstract class RtsPlayerOverlay<
     protected TTrackingService TrackingService { get; }
     protected ILogger<RtsPlayerOverlay<
         TTrackingService,
-        TObserver, TState, TPlayerState,
+        TWatcher, TState, TPlayerState,
         TTransformedState, TTransformedPlayerState>> Logger { get; }
 
     // ReSharper disable once MemberCanBePrivate.Global
@@ -41,7 +41,7 @@ public abstract class RtsPlayerOverlay<
         TTrackingService trackingService,
         ILogger<RtsPlayerOverlay<
             TTrackingService,
-            TObserver, TState, TPlayerState,
+            TWatcher, TState, TPlayerState,
             TTransformedState, TTransformedPlayerState>> logger)
     {
         TrackingService = trackingService;
