@@ -155,7 +155,7 @@ public class KwWatcher : RtsWatcher<KwState, KwPlayerState>
         ProcessMemory game)
     {
         var unitData = new KwUnitData();
-        var firstUnitPointer = game.Read<UIntPtr>(playerPointerPathProvider.FirstUnitPointerPathProvider)
+        var firstUnitPointer = game.Read<UIntPtr>(playerPointerPathProvider.FirstUnitPointerPath)
             .GetValueOrDefault();
 
         var unitPointer = firstUnitPointer;
@@ -331,11 +331,11 @@ public class KwWatcher : RtsWatcher<KwState, KwPlayerState>
         IKwPointerPathProvider pointerPathProvider)
     {
         // A failed read yields 0 and so counts as not allied.
-        var relationAddress =
+        var relationBits =
             game.Read<uint>(pointerPathProvider.PlayerPathProviders[targetPlayerIndex]
                 .RelationPointerPaths[referencePlayerIndex]).GetValueOrDefault();
         // 2 means we are allied (various bits set)
-        return relationAddress == 2;
+        return relationBits == 2;
     }
 
     /// <summary>

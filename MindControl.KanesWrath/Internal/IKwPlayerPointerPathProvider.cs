@@ -34,5 +34,5 @@ internal interface IKwPlayerPointerPathProvider
     /// <summary>
     /// Leads to the first unit of the player's unit list.
     /// </summary>
-    PointerPath FirstUnitPointerPathProvider { get; init; }
+    PointerPath FirstUnitPointerPath { get; init; }
 }

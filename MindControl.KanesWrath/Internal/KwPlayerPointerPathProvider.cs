@@ -35,7 +35,7 @@ internal class KwPlayerPointerPathProvider : IKwPlayerPointerPathProvider
     /// Leads to the first unit of this player's linked list, which the watcher walks in both
     /// directions.
     /// </summary>
-    public PointerPath FirstUnitPointerPathProvider { get; init; }
+    public PointerPath FirstUnitPointerPath { get; init; }
 
 
     internal KwPlayerPointerPathProvider(int index, string rootPath)
@@ -63,7 +63,7 @@ internal class KwPlayerPointerPathProvider : IKwPlayerPointerPathProvider
         this.UnitCountPointerPath = $"{playerPath},1F0,14C";
         this.StructureCountPointerPath = $"{playerPath},1F0,150";
         this.DefeatedTimePointerPath = $"{playerPath},1F0,134";
-        this.FirstUnitPointerPathProvider = $"{playerPath},25C,0";
+        this.FirstUnitPointerPath = $"{playerPath},25C,0";
 
         // Entry k uses offset C + 4k, so slot 7 ends at 28. Eight entries match the eight player
         // slots.
