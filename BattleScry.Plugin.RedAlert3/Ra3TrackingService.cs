@@ -68,7 +68,7 @@ public class Ra3TrackingService : RtsTrackingService<RedAlert3Watcher, Ra3State,
                 .Select(ps => ps with
                 {
                     RollingAverageIncomePerMinute = ComputeRollingStatPerIntervalForPlayer(ps.OriginalState.PlayerIndex,
-                        TimeSpan.FromMinutes(1), ps => (int)ps.TotalCreditsEarned), GameVersion = GameVersion,
+                        TimeSpan.FromMinutes(1), ps => ps.TotalCreditsEarned), GameVersion = GameVersion,
                 })
                 .ToArray(),
             GameVersion = GameVersion,

@@ -61,13 +61,13 @@ public abstract class RtsTrackingService<TWatcher, TState, TPlayerState, TTransf
 		PlayerOverrides = Enumerable.Range(0, Watcher.MaxPlayerCount).Select(_ => new RtsPlayerOverride()).ToArray();
 		TeamOverrides = Enumerable.Range(0, Watcher.MaxPlayerCount).Select(_ => new RtsTeamOverride()).ToArray();
 
-		Watcher.PlayerDefeated += new RtsPlayerEventHandler(OnPlayerDefeated);
-		Watcher.GameStarting += new RtsWatcher<TState, TPlayerState>.RtsGameEventHandler(OnGameStarting);
-		Watcher.GameStarted += new RtsWatcher<TState, TPlayerState>.RtsGameEventHandler(OnGameStarted);
-		Watcher.GameEnded += new RtsWatcher<TState, TPlayerState>.RtsGameEventHandler(OnGameEnded);
-		Watcher.PlayerSlotClosed += new RtsPlayerEventHandler(OnPlayerSlotClosed);
-		Watcher.PlayerSlotOpened += new RtsPlayerEventHandler(OnPlayerSlotOpened);
-		Watcher.PlayerColorChanged += new RtsPlayerColorChangedEventHandler(OnPlayerColorChanged);
+		Watcher.PlayerDefeated += OnPlayerDefeated;
+		Watcher.GameStarting += OnGameStarting;
+		Watcher.GameStarted += OnGameStarted;
+		Watcher.GameEnded += OnGameEnded;
+		Watcher.PlayerSlotClosed += OnPlayerSlotClosed;
+		Watcher.PlayerSlotOpened += OnPlayerSlotOpened;
+		Watcher.PlayerColorChanged += OnPlayerColorChanged;
 	}
 
 	protected override TTransformedState TransformState(TState inputState)
@@ -75,7 +75,7 @@ public abstract class RtsTrackingService<TWatcher, TState, TPlayerState, TTransf
 		// The per-player overrides are indexed by the original slot i, and TeamOverrides by Team -
 		// 1, so a Team value of 0 or above MaxPlayerCount throws here. The result is sorted by
 		// ReorderedIndex, so later lookups by list position use display order.
-		var ts = new TTransformedState()
+		return new TTransformedState()
 		{
 			OriginalState = inputState with
 			{
@@ -91,8 +91,6 @@ public abstract class RtsTrackingService<TWatcher, TState, TPlayerState, TTransf
 				ReorderedIndex = PlayerOverrides[i].ReorderedPlayerIndex
 			}).OrderBy(p => p.ReorderedIndex).ToArray(),
 		};
-
-		return ts;
 	}
 
 	protected virtual string GetMapTitleOverrideFor(string originalMapTitle)

@@ -116,7 +116,7 @@ public class KwWatcher : RtsWatcher<KwState, KwPlayerState>
 
         // IsParticipant needs both an active slot and the value 257 at the participant path. The
         // name falls back to an empty string when it cannot be read.
-        var state = new KwPlayerState
+        return new KwPlayerState
         {
             PlayerIndex = index,
             IsActive = isActive,
@@ -141,8 +141,6 @@ public class KwWatcher : RtsWatcher<KwState, KwPlayerState>
             UnitData = ReadUnitData(playerPointerPathProvider, game),
             InGameTimeInMs = elapsedMs
         };
-
-        return state;
     }
 
     /// <summary>
