@@ -257,10 +257,10 @@ public abstract class RtsTrackingService<TWatcher, TState, TPlayerState, TTransf
 					// The team number minus one picks the palette entry. This uses the original
 					// team number, not the reordered one. Teams beyond the configured palette keep
 					// their colors.
-					var reorderedTeamIndex = realTeamGroup.Key - 1;
-					if (ColorOverride.TeamColors.Length > reorderedTeamIndex)
+					var teamColorsIndex = realTeamGroup.Key - 1;
+					if (ColorOverride.TeamColors.Length > teamColorsIndex)
 					{
-						var teamSetting = ColorOverride.TeamColors[reorderedTeamIndex];
+						var teamSetting = ColorOverride.TeamColors[teamColorsIndex];
 						ApplyTeamColors(realTeamGroup.ToList(), teamSetting);
 					}
 				}
